@@ -1,0 +1,10 @@
+namespace Comm
+{
+    /// <summary>
+    /// How the reader is attached.
+    /// </summary>
+    public enum ShengTypes
+    {
+        ST_USB
+    }
+}
