@@ -22,7 +22,7 @@ namespace IdHuaShi
                 
                 // Each native call signals success with 1; any other value sends the flow to a
                 // branch that closes the port and throws a message for that stage.
-                if ((IHuaShi.CVR_InitComm(iport)) == 1)
+                if (IHuaShi.CVR_InitComm(iport) == 1)
                 {
                     if(IHuaShi.CVR_Authenticate() == 1)
                     {
@@ -31,7 +31,7 @@ namespace IdHuaShi
                         // The reader library writes the card photo to this fixed file under the
                         // application base; it is read back and then deleted, so a later read
                         // never returns an earlier holder's photo.
-                        string filp = (AppDomain.CurrentDomain.SetupInformation.ApplicationBase) + "IDReader\\IdHuaShi\\ZP.bmp";
+                        string filp = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "IDReader\\IdHuaShi\\ZP.bmp";
                         if (iRet.Equals(1))
                         {
                             if (!string.IsNullOrEmpty(filp))
