@@ -166,8 +166,8 @@ namespace IdHuaShi
         private static string GetPeopleAddress()
         {
             byte[] address = new byte[70];
-            int addesslen = 70;
-            IHuaShi.GetPeopleAddress(ref address[0], ref addesslen);
+            int addresslen = 70;
+            IHuaShi.GetPeopleAddress(ref address[0], ref addresslen);
             string s2 = Encoding.GetEncoding("GB2312").GetString(address);
             return s2.Trim(new char[] { '\0' });
         }
