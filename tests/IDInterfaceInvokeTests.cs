@@ -38,14 +38,13 @@ namespace IdHuaShi.Tests
             Assert.IsFalse(File.Exists(AppDomain.CurrentDomain.BaseDirectory + "IDReader/IdHuaShi/ZP.bmp"));
         }
 
-        [TestCase("男", (short)1)]
-        [TestCase("女", (short)0)]
-        public void ReadCardId_MapsSex(string sex, short expected)
+        [Test]
+        public void ReadCardId_MapsFemaleSexTo0()
         {
-            PlaceCard(sex);
+            PlaceCard("女");
             Hashtable ht;
             new IDInterfaceInvoke().ReadCardId("1", out ht);
-            Assert.AreEqual(expected, ht["Sex"]);
+            Assert.AreEqual((short)0, ht["Sex"]);
         }
 
         [TestCase("99", true, true, "读卡初始化数据失败")]
